@@ -99,6 +99,12 @@ public class BackendHandler : Singleton<BackendHandler> {
         {
             ChallengeRandomPlayer(RandomPlayer);
         }
+
+        if (image != string.Empty)
+        {
+            testPic = ParseImage(image);
+            image = string.Empty;
+        }
     }
 
 	public void RegisterUser(){
@@ -166,7 +172,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 				token["Coins"] = Singleton<GameManager>.Instance.gamestats.Coins;
 				token["ScorePerRound"]= Singleton<GameManager>.Instance.gamestats.Shots;
 				token["HighScore"]= Singleton<GameManager>.Instance.gamestats.Shots;
-				token["Usernem"]= Singleton<GameManager>.Instance.gamestats.player;
+				token["UserName"]= Singleton<GameManager>.Instance.gamestats.player;
 				token[FacebookManager.instance.PRIVATE_ROOM_NAME]= Singleton<GameManager>.Instance.gamestats.Field;
 				ArrayList list1 = new ArrayList();
 				foreach(int a in TheGameManager.Instance.players[0].roundScores){
@@ -374,7 +380,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 				string FetchedGPGId = string.Empty;
 				string FetchedProfPic = string.Empty;
                 string FetchedFBID = string.Empty;
-                if (enumerator.Current.ContainsKey("UserName"))
+                if (result.ContainsKey("UserName"))
 				{
 					var UsName = result.Get<string>("UserName");
 					FetchedName = UsName;
@@ -383,7 +389,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 				{
 					print("UserName Empty");
 				}
-				if (enumerator.Current.ContainsKey("GPGid"))
+				if (result.ContainsKey("GPGid"))
 				{
 					var GPGID = result.Get<string>("GPGid");
 					FetchedGPGId = GPGID;
@@ -394,13 +400,13 @@ public class BackendHandler : Singleton<BackendHandler> {
 					print("GPGid Empty");
 				}
                 FetchedProfPic = string.Empty;
-                var ImageUrl = result.Get<string>("ProfilePicLink");
+                var ImageUrl = result.ContainsKey("ProfilePicLink") ? result.Get<string>("ProfilePicLink") : string.Empty;
                 if (ImageUrl.Length > 1)
                 {
                     FetchedProfPic = ImageUrl;
                 }
 				print("ProfilePicLink: " + ImageUrl);
-				if (enumerator.Current.ContainsKey("HighScore"))
+				if (result.ContainsKey("HighScore"))
 				{
 					var MaxScore = result.Get<int>("HighScore");
 					FetchedMaxScore = MaxScore;
@@ -410,7 +416,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 				{
 					print("HighScore Empty");
 				}
-				if (enumerator.Current.ContainsKey("Scores"))
+				if (result.ContainsKey("Scores"))
 				{
 					List<object> ScoreList = new List<object>();
 					ScoreList.Clear ();
@@ -432,7 +438,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 				{
 					print("Scores Empty");
 				}
-				if (enumerator.Current.ContainsKey("FBid"))
+				if (result.ContainsKey("FBid"))
 				{
 					var FbId = result.Get<string>("FBid");
 					FetchedFBID = FbId;
@@ -741,7 +747,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			var token = enumerator.Current;
 			token["FBName"] = FBName;
 			token["ProfilePicLink"] = FBImgURL;
-			token["FBID"] = FBid;
+			token["FBid"] = FBid;
 
 			print( "Check key " + enumerator.Current.ContainsKey("Friends")); 
 
@@ -848,5 +854,13 @@ public class BackendHandler : Singleton<BackendHandler> {
 
 
 	public void GetFBFriend(string FBid){
+		var query = new ParseQuery<ParseObject>("PlayerData")
+			.WhereEqualTo ("FBid", FBid);
+		query.FindAsync().ContinueWith(t => {
+			foreach (ParseObject result in t.Result)
+			{
+				SaveAsFriend(result.Get<string>("GPGid"));
+			}
+		});
     }
 }

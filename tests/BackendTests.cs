@@ -237,6 +237,7 @@ public class BackendTests : Scene
 		var friend = new ParseObject("PlayerData");
 		friend["GPGid"] = id + "-fb";
 		friend["FBid"] = "fb" + id;
+		friend["HighScore"] = 0;
 		friend.SaveAsync().Wait();
 		backend.FirstLogin(id);
 		Row(id);

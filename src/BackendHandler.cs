@@ -59,6 +59,9 @@ public class BackendHandler : Singleton<BackendHandler> {
 		if (FetchedPlayers) {
 			Otherplayers = ParseServerResponse (FetchedObject);
 			Singleton<MenuManager>.Instance.PushMenu(GameManager.GameState.MultiPlayerManager);
+			if (UpdatedOtherPlayersList != null) {
+				UpdatedOtherPlayersList ();
+			}
 			FetchedPlayers = false;
             GettingPlayers = false;
         }

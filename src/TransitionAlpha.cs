@@ -123,7 +123,7 @@ public class TransitionAlpha : BaseTween
 					}
 					break;
 				case TweenType.PingPong:
-					t_ = dir_ == 1 ? duration : 0;
+					t_ = dir_ == 1 ? currentParam_.duration : 0;
 					dir_ *= -1;
 					completeAction.Invoke();
 					if (useDelayInLoop)

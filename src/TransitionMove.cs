@@ -97,7 +97,7 @@ public class TransitionMove : BaseTween
 					completeAction.Invoke();
 					break;
 				case TweenType.PingPong:
-					t_ = dir_ == 1 ? duration : 0;
+					t_ = dir_ == 1 ? currentParam_.duration : 0;
 					dir_ *= -1;
 					completeAction.Invoke();
 					break;

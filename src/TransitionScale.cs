@@ -98,7 +98,7 @@ public class TransitionScale : BaseTween
 					break;
 				case TweenType.PingPong:
 					// Flips direction so the next leg runs back toward from.
-					t_ = dir_ == 1 ? duration : 0;
+					t_ = dir_ == 1 ? currentParam_.duration : 0;
 					dir_ *= -1;
 					completeAction.Invoke();
 					break;

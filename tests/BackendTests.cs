@@ -114,8 +114,10 @@ public class BackendTests : Scene
 		backend.FirstLogin(other);
 		backend.UploadRandomData();
 		Until(() => Rows().Count == before + 3);
+		bool updated = false;
+		BackendHandler.UpdatedOtherPlayersList += () => updated = true;
 		backend.GetPlayers();
-		Until(() => MenuManager.Instance.menuStack.Count > 0);
+		Until(() => updated);
 		Assert.Equal(GameManager.GameState.MultiPlayerManager, MenuManager.Instance.menuStack.Peek());
 		var others = Rows().Where(r => r.Get<string>("GPGid") != id);
 		Assert.Equal(others.Select(r => r.ContainsKey("UserName") ? r.Get<string>("UserName") : "").OrderBy(n => n), backend.Otherplayers.Select(p => p.PlayerName).OrderBy(n => n));

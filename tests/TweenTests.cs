@@ -63,13 +63,15 @@ public class TweenTests : Scene
 	}
 
 	[Fact]
-	public void AlphaPlaysAnEntryOfTransitionParams()
+	public void AlphaPingPongsWithAnEntryOfTransitionParams()
 	{
 		var go = Make();
 		var image = go.AddComponent<Image>();
-		var alpha = Tween<TransitionAlpha>(t => t.transitionParams = new[] { new TransitionParams { duration = 2, easing = EaseType.QuadIn } }, go);
+		var alpha = Tween<TransitionAlpha>(t => { t.oneTime = t.runOnStart = false; t.type = TweenType.PingPong; t.transitionParams = new[] { new TransitionParams { duration = 2, easing = EaseType.QuadIn } }; }, go);
 		alpha.start(true, 0);
 		Run(1);
+		Assert.Equal(0.75f, image.color.a, 0.02f);
+		Run(2);
 		Assert.Equal(0.75f, image.color.a, 0.02f);
 	}
 

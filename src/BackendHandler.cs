@@ -152,7 +152,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			}
 			if(list1!=null){
 				for(int i = list1.Count,j=0;j<i;j++){
-					DataRegister.AddUniqueToList("Scores",list1[j]);
+					DataRegister.AddToList("Scores",list1[j]);
 					print("List"+list1[j]);
 				}
 			}
@@ -182,12 +182,13 @@ public class BackendHandler : Singleton<BackendHandler> {
 					list1.Add(a);
 				}
 				if(list1!=null){
+					token["Scores"] = new ArrayList();
 					for(int i = list1.Count,j=0;j<i;j++){
-						token.AddUniqueToList("Scores",list1[j]);
+						token.AddToList("Scores",list1[j]);
 						print("List"+list1[j]);
 					}
 				}
-			});
+			}, true);
 			return token.SaveAsync();
 		}).Unwrap().ContinueWith(t => {
 			Loom.DispatchToMainThread(() => {
@@ -227,7 +228,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		Task QuerFind = GetData.FindAsync().ContinueWith(t =>
 		{
 			print("Success");
-			results = t.Result;
+			results = t.IsFaulted || t.IsCanceled ? Enumerable.Empty<ParseObject>() : t.Result;
 			print(results.Count());
 			FetchedObject = null;
 			FetchedObject = results;
@@ -235,6 +236,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			if (t.IsFaulted || t.IsCanceled)
 			{
 				print("Login Failed!!!");
+				GettingPlayers = false;
 			}
 			else
 			{
@@ -258,13 +260,14 @@ public class BackendHandler : Singleton<BackendHandler> {
 		query.FindAsync().ContinueWith(t =>
 		{
 			print("Success");
-			var results = t.Result;
+			var results = t.IsFaulted || t.IsCanceled ? Enumerable.Empty<ParseObject>() : t.Result;
 			FetchedObject = null;
 			FetchedObject = results;
 			print("Total Fetched Result : " + results.Count());
 			if (t.IsFaulted || t.IsCanceled)
 			{
 				GetTPlayers = false;
+				GettingPlayers = false;
 			}
 			else{
 				GetTPlayers = true;
@@ -277,6 +280,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		FetchingFriendsList = false;
 		FriendsList= new List<FetchedPlayers>();
 		FriendsList.Clear ();
+		RecievedFriends.Clear ();
 		IEnumerable<ParseObject> results = null;
 		
 		print("GettingPlayers");
@@ -347,7 +351,7 @@ public class BackendHandler : Singleton<BackendHandler> {
                 enumerator.MoveNext();
                 var token = enumerator.Current;
                 print("Check key " + enumerator.Current.ContainsKey("UserName"));
-                RecievedFriends.Add(results);
+                lock (RecievedFriends) RecievedFriends.Add(results);
                 print("Recieved Friends List :" + RecievedFriends.Count);
                 if (t.IsFaulted || t.IsCanceled)
 				{
@@ -590,7 +594,8 @@ public class BackendHandler : Singleton<BackendHandler> {
         IEnumerable<ParseObject> results = null;
 
         var query = new ParseQuery<ParseObject>("PlayerData")
-                        .WhereEqualTo("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+                        .WhereNotEqualTo("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID)
+                        .Limit(1);
 
         query.FindAsync().ContinueWith(t =>
         {
@@ -784,7 +789,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			}
 			Register.SaveAsync().ContinueWith(t => {
 				print("");
-                if (RegisteredSuccesfully != null)
+                if (!t.IsFaulted && RegisteredSuccesfully != null)
                 {
                     RegisteredSuccesfully();
                 }

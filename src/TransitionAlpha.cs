@@ -110,7 +110,7 @@ public class TransitionAlpha : BaseTween
 					completeAction.RemoveAllListeners();
 					break;
 				case TweenType.Loop:
-					t_ = 0;
+					t_ = dir_ == 1 ? 0 : currentParam_.duration;
 					temp_ = target;
 					temp_.a = dir_ == 1 ? from : to;
 					target = temp_;

@@ -41,8 +41,9 @@ public class TransitionMove : BaseTween
 	
 	void OnDisable()
 	{
-		// Leaves the element at from, so the next enable slides from the start.
-		rectTransform_.anchoredPosition = from;
+		// Leaves a repeatable tween's element at from, so the next enable slides from the start; a oneTime
+		// tween also gets here when it destroys itself at the end, and stays there.
+		if (!oneTime) rectTransform_.anchoredPosition = from;
 	}
 
 	void Awake ()
@@ -92,7 +93,7 @@ public class TransitionMove : BaseTween
 						}
 					break;
 				case TweenType.Loop:
-					t_ = 0;
+					t_ = dir_ == 1 ? 0 : currentParam_.duration;
 					rectTransform_.anchoredPosition = dir_ == 1 ? from : to;
 					completeAction.Invoke();
 					break;

@@ -36,7 +36,7 @@ public class TransitionScale : BaseTween
 	void OnEnable () 
 	{		
 		// Captured before playForward, so the scale restored on disable is the one before this
-		// tween ran.
+		// tween ran; a oneTime tween keeps its end scale when it destroys itself.
 		OriginalScale = transform.localScale;
 		if (!oneTime && runOnStart) 
 		{			
@@ -46,7 +46,7 @@ public class TransitionScale : BaseTween
 
 	void OnDisable()
 	{		
-		transform.localScale = OriginalScale;
+		if (!oneTime) transform.localScale = OriginalScale;
 	}
 
 	void Awake ()
@@ -92,7 +92,7 @@ public class TransitionScale : BaseTween
 					completeAction.RemoveAllListeners();
 					break;
 				case TweenType.Loop:
-					t_ = 0;
+					t_ = dir_ == 1 ? 0 : currentParam_.duration;
 					transform_.localScale = dir_ == 1 ? from : to;
 					completeAction.Invoke();
 					break;

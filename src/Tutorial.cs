@@ -287,8 +287,8 @@ public class Tutorial : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		// Schedules SecondAim every frame while this holds; none fire until Play restores time.
-		if (step == 3 && screen.sceneStarting == false) 
+		// Schedules SecondAim once while this holds; Invoke runs on scaled time, so it waits out the pause.
+		if (step == 3 && screen.sceneStarting == false && !IsInvoking ("SecondAim")) 
 		{
 			Invoke ("SecondAim", 2);
 		}

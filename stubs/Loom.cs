@@ -9,12 +9,18 @@ namespace Frankfort.Threading
 {
 	public static class Loom
 	{
-		/// <summary>On the main thread runs the call at once; from another thread queues it and waits until it has run.</summary>
-		public static void DispatchToMainThread(Action call)
+		/// <summary>On the main thread runs the call at once; from another thread queues it, and with waitForExecution
+		/// waits until it has run.</summary>
+		public static void DispatchToMainThread(Action call, bool waitForExecution = false)
 		{
 			if (Thread.CurrentThread.ManagedThreadId == Internal.MainThreadDispatcher.mainThread)
 			{
 				call();
+				return;
+			}
+			if (!waitForExecution)
+			{
+				Internal.MainThreadDispatcher.calls.Enqueue(call);
 				return;
 			}
 			using (var done = new ManualResetEventSlim())

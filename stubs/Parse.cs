@@ -124,6 +124,12 @@ namespace Parse
 			return this;
 		}
 
+		public ParseQuery<T> WhereNotEqualTo(string key, object value)
+		{
+			where[key] = new Dictionary<string, object> { { "$ne", value } };
+			return this;
+		}
+
 		public ParseQuery<T> OrderByDescending(string key)
 		{
 			order = "-" + key;

@@ -177,6 +177,8 @@ namespace UnityEngine
 			invokes.Add(new KeyValuePair<float, string>(Time.time + time, methodName));
 		}
 
+		public bool IsInvoking(string methodName) { return invokes.Any(i => i.Value == methodName); }
+
 		public void StartCoroutine(string methodName)
 		{
 			var r = new Routine { name = methodName, steps = (IEnumerator)Message(methodName).Invoke(this, null) };

@@ -50,6 +50,15 @@ public class BackendTests : Scene
 		return row;
 	}
 
+	/// <summary>Makes the calls with the server's address on a closed port of this machine, as when offline.</summary>
+	static void Offline(Action calls)
+	{
+		var url = Environment.GetEnvironmentVariable("PARSE_SERVER_URL");
+		Environment.SetEnvironmentVariable("PARSE_SERVER_URL", "http://127.0.0.1:9/parse");
+		try { calls(); }
+		finally { Environment.SetEnvironmentVariable("PARSE_SERVER_URL", url); }
+	}
+
 	static List<long> Longs(ParseObject row, string key) { return row.Get<List<object>>(key).Cast<long>().ToList(); }
 
 	[Fact]
@@ -62,19 +71,22 @@ public class BackendTests : Scene
 		Until(() => registered);
 		Assert.Equal(new long[10], Longs(Rows(id).Single(), "Scores"));
 		backend.RegisterUser();
+		registered = false;
+		Offline(backend.saveUserOnParse);
 		var settled = DateTime.Now.AddSeconds(1.5);
 		Until(() => DateTime.Now > settled);
 		Assert.Single(Rows(id));
+		Assert.False(registered);
 	}
 
 	[Fact]
-	public void FirstLoginSavesTheSignedInEmailAndTheUniqueScores()
+	public void FirstLoginSavesTheSignedInEmailAndTheRoundScores()
 	{
 		TheGameManager.Instance.players[0].roundScores = new[] { 3, 3, 1, 0, 0, 0, 0, 0, 0, 0 };
 		backend.FirstLogin(id);
 		var row = Row(id, "EmailAddress");
 		Assert.Equal(id + "@example.com", row.Get<string>("EmailAddress"));
-		Assert.Equal(new long[] { 3, 1, 0 }, Longs(row, "Scores"));
+		Assert.Equal(new long[] { 3, 3, 1, 0, 0, 0, 0, 0, 0, 0 }, Longs(row, "Scores"));
 	}
 
 	[Fact]
@@ -93,7 +105,7 @@ public class BackendTests : Scene
 		Assert.Equal("Sam", row.Get<string>("UserName"));
 		Assert.Equal("Park", row.Get<string>("Field"));
 		Assert.Equal(7, row.Get<int>("Coins"));
-		Assert.Equal(new long[] { 0, 4, 9 }, Longs(row, "Scores"));
+		Assert.Equal(new long[] { 0, 4, 4, 9, 0, 0, 0, 0, 0, 0 }, Longs(row, "Scores"));
 	}
 
 	[Fact]
@@ -141,6 +153,20 @@ public class BackendTests : Scene
 	}
 
 	[Fact]
+	public void AFailedPlayersOrTopPlayersQueryLetsTheNextOneRun()
+	{
+		backend.FirstLogin(id);
+		Row(id);
+		bool others = false, top = false;
+		BackendHandler.UpdatedOtherPlayersList += () => others = true;
+		BackendHandler.UpdatedTopPlayersList += () => top = true;
+		Offline(backend.GetTopPlayers);
+		Until(() => { if (!others) backend.GetPlayers(); return others; });
+		Offline(backend.GetPlayers);
+		Until(() => { if (!top) backend.GetTopPlayers(); return top; });
+	}
+
+	[Fact]
 	public void UploadRandomDataAddsAPlayerWithTenScoresUnlikeTheirNeighbours()
 	{
 		int before = Rows().Count;
@@ -160,7 +186,7 @@ public class BackendTests : Scene
 		string friend = id + "-friend";
 		backend.FirstLogin(id);
 		backend.FirstLogin(friend);
-		Row(friend);
+		var friendRow = Row(friend);
 		backend.SaveAsFriend(friend);
 		Assert.Equal(new object[] { friend }, Row(id, "Friends").Get<List<object>>("Friends"));
 		bool updated = false;
@@ -168,18 +194,27 @@ public class BackendTests : Scene
 		backend.GetFriendsList();
 		Until(() => updated);
 		Assert.Equal(friend, backend.FriendsList.Single().GooglePlayGamesID);
+		friendRow["UserName"] = "Kim";
+		friendRow.SaveAsync().Wait();
+		updated = false;
+		backend.GetFriendsList();
+		Until(() => updated);
+		Assert.Equal("Kim", backend.FriendsList.Single().PlayerName);
 	}
 
 	[Fact]
-	public void GetRandomPlayerChallengesThePlayerFound()
+	public void GetRandomPlayerChallengesAnotherPlayerAndSavesThemAsFriend()
 	{
-		TheGameManager.Instance.players[0].roundScores = Enumerable.Range(1, 10).ToArray();
+		int before = Rows().Count;
 		backend.FirstLogin(id);
-		Row(id);
+		backend.UploadRandomData();
+		Until(() => Rows().Count == before + 2);
 		backend.GetRandomPlayer();
 		Until(() => GameManager.Instance.currentState == GameManager.GameState.CharacterSelection);
-		Assert.Equal(Enumerable.Range(1, 10), TheGameManager.Instance.players[1].roundScores);
-		Assert.Equal(new object[] { id }, Row(id, "Friends").Get<List<object>>("Friends"));
+		var friend = (string)Row(id, "Friends").Get<List<object>>("Friends").Single();
+		Assert.NotEqual(id, friend);
+		var found = TheGameManager.Instance.players[1].roundScores.Select(s => (long)s);
+		Assert.Contains(Rows(friend), r => (r.ContainsKey("Scores") ? Longs(r, "Scores") : new List<long>()).SequenceEqual(found));
 	}
 
 	[Fact]

@@ -68,12 +68,13 @@ public class TutorialTests : Scene
 		Run(2.1f);
 		Assert.Equal(5, lesson.step);
 		Assert.False(lesson.blinkingArrows.activeSelf);
-		Run(2);
 		Swipe(-200, 0);
 		Swipe(200, 0);
 		Swipe(-200, 0);
 		Assert.Equal(5, lesson.step);
 		Swipe(200, 0);
+		Assert.Equal(6, lesson.step);
+		Run(2);
 		Assert.Equal(6, lesson.step);
 		Assert.True(lesson.pointingArrow.activeSelf);
 		Swipe(0, 200);

@@ -91,6 +91,40 @@ public class TweenTests : Scene
 	}
 
 	[Fact]
+	public void OneTimeMoveAndScaleKeepTheirEndWhenTheyDestroyThemselves()
+	{
+		var move = Tween<TransitionMove>(t => t.to = new Vector2(100, 0));
+		var grow = Make();
+		grow.AddComponent<RectTransform>();
+		Tween<TransitionScale>(t => { t.from = Vector3.one; t.to = new Vector3(2, 2, 2); }, grow);
+		Run(1.1f);
+		Assert.Null(move.gameObject.GetComponent<TransitionMove>());
+		Assert.Equal(100, move.GetComponent<RectTransform>().anchoredPosition.x);
+		Assert.Equal(2, grow.transform.localScale.x);
+	}
+
+	[Fact]
+	public void LoopsPlayedInReverseTurnOnceADuration()
+	{
+		int completed = 0;
+		var fade = Make();
+		var image = fade.AddComponent<Image>();
+		var alpha = Tween<TransitionAlpha>(t => { t.oneTime = t.runOnStart = false; t.type = TweenType.Loop; t.completeAction.AddListener(() => completed++); }, fade);
+		var move = Tween<TransitionMove>(t => { t.to = new Vector2(100, 0); t.oneTime = t.runOnStart = false; t.type = TweenType.Loop; t.completeAction.AddListener(() => completed++); });
+		var grow = Make();
+		grow.AddComponent<RectTransform>();
+		var scale = Tween<TransitionScale>(t => { t.from = Vector3.one; t.to = new Vector3(2, 2, 2); t.oneTime = t.runOnStart = false; t.type = TweenType.Loop; t.completeAction.AddListener(() => completed++); }, grow);
+		alpha.playReverse();
+		move.playReverse();
+		scale.playReverse();
+		Run(1.5f);
+		Assert.Equal(3, completed);
+		Assert.Equal(0.5f, image.color.a, 0.02f);
+		Assert.Equal(50, move.GetComponent<RectTransform>().anchoredPosition.x, 2f);
+		Assert.Equal(1.5f, grow.transform.localScale.x, 0.02f);
+	}
+
+	[Fact]
 	public void ScaleGrowsLoopsAndReturnsToItsScaleOnDisable()
 	{
 		var go = Make();

@@ -51,14 +51,14 @@ public class BackendHandler : Singleton<BackendHandler> {
     {
         Frankfort.Threading.Internal.MainThreadDispatcher.Init();
         if(PlayerPrefs.HasKey("GPGID"))
-        Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID = PlayerPrefs.GetString("GPGID");
+        GameManager.Instance.gamestats.GooglePlayGamesID = PlayerPrefs.GetString("GPGID");
     }
 
     void Update()
 	{
 		if (FetchedPlayers) {
 			Otherplayers = ParseServerResponse (FetchedObject);
-			Singleton<MenuManager>.Instance.PushMenu(GameManager.GameState.MultiPlayerManager);
+			MenuManager.Instance.PushMenu(GameManager.GameState.MultiPlayerManager);
 			if (UpdatedOtherPlayersList != null) {
 				UpdatedOtherPlayersList ();
 			}
@@ -113,7 +113,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 	public void RegisterUser(){
 		
 		var query = new ParseQuery<ParseObject>("PlayerData")
-						.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+						.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		query.FindAsync().ContinueWith(t => {
 			print("Success");
 			var results = t.Result;
@@ -141,9 +141,9 @@ public class BackendHandler : Singleton<BackendHandler> {
 
 		var DataRegister = new ParseObject("PlayerData");
 		if(DataRegister != null){
-			DataRegister["Coins"] = Singleton<GameManager>.Instance.gamestats.Coins;
-			DataRegister["ScorePerRound"]= Singleton<GameManager>.Instance.gamestats.Shots;
-			DataRegister["HighScore"]= Singleton<GameManager>.Instance.gamestats.Shots;
+			DataRegister["Coins"] = GameManager.Instance.gamestats.Coins;
+			DataRegister["ScorePerRound"]= GameManager.Instance.gamestats.Shots;
+			DataRegister["HighScore"]= GameManager.Instance.gamestats.Shots;
 			DataRegister["EmailAddress"]= ((PlayGamesLocalUser)Social.localUser).Email;
 			DataRegister["GPGid"]= GPGid;
 			ArrayList list1 = new ArrayList();
@@ -164,7 +164,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 
 	public static void UpdatePlayerData(){
 		var query = new ParseQuery<ParseObject>("PlayerData")
-			.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+			.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		query.FindAsync().ContinueWith(t => {
 			var results = t.Result;
 			print(t.Result.ToString());
@@ -172,11 +172,11 @@ public class BackendHandler : Singleton<BackendHandler> {
 			enumerator.MoveNext();
 			var token = enumerator.Current;
 			Loom.DispatchToMainThread(() => {
-				token["Coins"] = Singleton<GameManager>.Instance.gamestats.Coins;
-				token["ScorePerRound"]= Singleton<GameManager>.Instance.gamestats.Shots;
-				token["HighScore"]= Singleton<GameManager>.Instance.gamestats.Shots;
-				token["UserName"]= Singleton<GameManager>.Instance.gamestats.player;
-				token[FacebookManager.instance.PRIVATE_ROOM_NAME]= Singleton<GameManager>.Instance.gamestats.Field;
+				token["Coins"] = GameManager.Instance.gamestats.Coins;
+				token["ScorePerRound"]= GameManager.Instance.gamestats.Shots;
+				token["HighScore"]= GameManager.Instance.gamestats.Shots;
+				token["UserName"]= GameManager.Instance.gamestats.player;
+				token[FacebookManager.instance.PRIVATE_ROOM_NAME]= GameManager.Instance.gamestats.Field;
 				ArrayList list1 = new ArrayList();
 				foreach(int a in TheGameManager.Instance.players[0].roundScores){
 					list1.Add(a);
@@ -192,7 +192,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			return token.SaveAsync();
 		}).Unwrap().ContinueWith(t => {
 			Loom.DispatchToMainThread(() => {
-				Singleton<GameManager>.Instance.ConfigureLevelForState(GameManager.GameState.CharacterSelection);
+				GameManager.Instance.ConfigureLevelForState(GameManager.GameState.CharacterSelection);
 			});
 			
 		});
@@ -202,7 +202,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		print("UploadClicked");
 
 		var query = new ParseQuery<ParseObject>("PlayerData")
-			.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+			.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		query.FindAsync().ContinueWith(t => {
 			var results = t.Result;
 			print(t.Result);
@@ -285,7 +285,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		
 		print("GettingPlayers");
         var query = new ParseQuery<ParseObject> ("PlayerData")
-				.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+				.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		Task QuerFind = query.FindAsync().ContinueWith(t =>
 		{
 			print("Success");
@@ -379,7 +379,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		print("Check key " + enumerator.Current.ContainsKey("ProfilePicLink"));
         foreach (ParseObject result in results)
         {
-			if (result.Get <string> ("GPGid") != Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID) {
+			if (result.Get <string> ("GPGid") != GameManager.Instance.gamestats.GooglePlayGamesID) {
 				
 				List<int> FetchedScores = new List<int>();
 				string FetchedName = string.Empty;
@@ -471,7 +471,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		print("Check key " + enumerator.Current.ContainsKey("ProfilePicLink"));
 		foreach (ParseObject result in results)
 		{
-			if (result.Get <string> ("GPGid") != Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID) {
+			if (result.Get <string> ("GPGid") != GameManager.Instance.gamestats.GooglePlayGamesID) {
 				List<int> FetchedScores = new List<int>();
 				string FetchedName = string.Empty;
 				int FetchedMaxScore = 0;
@@ -571,7 +571,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 	public void SaveAsFriend(string FriendGPGID){
 		print ("Saving Friend" + FriendGPGID);
 		var query = new ParseQuery<ParseObject>("PlayerData")
-			.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+			.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		query.FindAsync().ContinueWith(t => {
 			var results = t.Result;
 			print(t.Result.ToString());
@@ -594,7 +594,7 @@ public class BackendHandler : Singleton<BackendHandler> {
         IEnumerable<ParseObject> results = null;
 
         var query = new ParseQuery<ParseObject>("PlayerData")
-                        .WhereNotEqualTo("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID)
+                        .WhereNotEqualTo("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID)
                         .Limit(1);
 
         query.FindAsync().ContinueWith(t =>
@@ -693,7 +693,7 @@ public class BackendHandler : Singleton<BackendHandler> {
         GotRandomPlayer = false;
         print(thisPlayer.GooglePlayGamesID + "Challengning");
         TheGameManager.Instance.players[1].roundScores = thisPlayer.Score.ToArray();
-        Singleton<GameManager>.Instance.ConfigureLevelForState(GameManager.GameState.CharacterSelection);
+        GameManager.Instance.ConfigureLevelForState(GameManager.GameState.CharacterSelection);
         SaveAsFriend(thisPlayer.GooglePlayGamesID);
     }
 
@@ -705,7 +705,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			list.Add(b);
 		}
 		var query = new ParseQuery<ParseObject>("PlayerData")
-			.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+			.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		query.FindAsync().ContinueWith(t => {
 			var results = t.Result;
 			print(t.Result);
@@ -746,7 +746,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 
 	public void UpdateFBData(string FBName, string FBImgURL, string FBid){
 		var query = new ParseQuery<ParseObject>("PlayerData")
-			.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+			.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		query.FindAsync().ContinueWith(t => {
 			var results = t.Result;
 			print(t.Result.ToString());
@@ -772,10 +772,10 @@ public class BackendHandler : Singleton<BackendHandler> {
 		var Register = new ParseObject("PlayerData");
 		if(Register != null){
 			print("GettingData Called");
-			Register["Coins"] = Singleton<GameManager>.Instance.gamestats.Coins;
-			Register["HighScore"]= Singleton<GameManager>.Instance.gamestats.Shots;
-			Register["GPGid"]= Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID;
-			Register["UserName"]= Singleton<GameManager>.Instance.gamestats.PlayerName;
+			Register["Coins"] = GameManager.Instance.gamestats.Coins;
+			Register["HighScore"]= GameManager.Instance.gamestats.Shots;
+			Register["GPGid"]= GameManager.Instance.gamestats.GooglePlayGamesID;
+			Register["UserName"]= GameManager.Instance.gamestats.PlayerName;
 			Register["ProfilePicLink"] = "https://parsefiles.back4app.com/YOUR_APP_ID/db2d921b718fae8fd26e040687ef4e31_default-avatar.png";
 			ArrayList list1 = new ArrayList();
 			for (int i = 0; i < 10; i++) {
@@ -800,7 +800,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 	public void DownloadImage(){
 		print("Downloading Image");
 		var query = new ParseQuery<ParseObject>("PlayerData")
-			.WhereEqualTo ("GPGid", Singleton<GameManager>.Instance.gamestats.GooglePlayGamesID);
+			.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
 		query.FindAsync().ContinueWith(t => {
 			var results = t.Result;
 			var enumerator = results.GetEnumerator();

@@ -128,7 +128,6 @@ public class BackendHandler : Singleton<BackendHandler> {
 			FetchedObject = results;
 			var enumerator =  results.GetEnumerator();
 			enumerator.MoveNext();
-			var token = enumerator.Current;
 
 			print("Check key " + enumerator.Current.ContainsKey("GPGid"));
 
@@ -225,7 +224,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 
 		print("GettingPlayers");
         ParseQuery<ParseObject> GetData = ParseObject.GetQuery("PlayerData");
-		Task QuerFind = GetData.FindAsync().ContinueWith(t =>
+		GetData.FindAsync().ContinueWith(t =>
 		{
 			print("Success");
 			results = t.IsFaulted || t.IsCanceled ? Enumerable.Empty<ParseObject>() : t.Result;
@@ -286,7 +285,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		print("GettingPlayers");
         var query = new ParseQuery<ParseObject> ("PlayerData")
 				.WhereEqualTo ("GPGid", GameManager.Instance.gamestats.GooglePlayGamesID);
-		Task QuerFind = query.FindAsync().ContinueWith(t =>
+		query.FindAsync().ContinueWith(t =>
 		{
 			print("Success");
 			results = t.Result;
@@ -295,7 +294,6 @@ public class BackendHandler : Singleton<BackendHandler> {
             print("Got Friends Players :" + results.Count());
             var enumerator = results.GetEnumerator();
             enumerator.MoveNext();
-            var token = enumerator.Current;
 
             print("Check key " + enumerator.Current.ContainsKey("Friends"));
             foreach (ParseObject result in results)
@@ -338,7 +336,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 		print("GettingPlayers");
 		var query = ParseObject.GetQuery("PlayerData")
 			.WhereEqualTo ("GPGid", friendgpgId);
-		Task QuerFind = query.FindAsync().ContinueWith(t =>
+		query.FindAsync().ContinueWith(t =>
 			{
 				print("Success");
 				results = t.Result;
@@ -349,7 +347,6 @@ public class BackendHandler : Singleton<BackendHandler> {
 
                 var enumerator = results.GetEnumerator();
                 enumerator.MoveNext();
-                var token = enumerator.Current;
                 print("Check key " + enumerator.Current.ContainsKey("UserName"));
                 lock (RecievedFriends) RecievedFriends.Add(results);
                 print("Recieved Friends List :" + RecievedFriends.Count);
@@ -374,7 +371,6 @@ public class BackendHandler : Singleton<BackendHandler> {
 		
 		var enumerator = results.GetEnumerator();
 		enumerator.MoveNext();
-		var token = enumerator.Current;
 
 		print("Check key " + enumerator.Current.ContainsKey("ProfilePicLink"));
         foreach (ParseObject result in results)
@@ -467,7 +463,6 @@ public class BackendHandler : Singleton<BackendHandler> {
 
 		var enumerator = results.GetEnumerator();
 		enumerator.MoveNext();
-		var token = enumerator.Current;
 		print("Check key " + enumerator.Current.ContainsKey("ProfilePicLink"));
 		foreach (ParseObject result in results)
 		{
@@ -607,7 +602,6 @@ public class BackendHandler : Singleton<BackendHandler> {
             print("Getting random Players :" + FetchedObject.Count());
             var enumerator = results.GetEnumerator();
             enumerator.MoveNext();
-            var token = enumerator.Current;
             foreach (ParseObject result in results)
             {
                 print("Got to here loop");
@@ -713,8 +707,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			enumerator.MoveNext();
 			var token = enumerator.Current;
 			print("UploadImage :" + Image.Count().ToString() + " List  " + list.Count.ToString());
-			string tempVar = Convert.ToBase64String(Image);
-			token["ProfilePic"] = tempVar;
+			token["ProfilePic"] = Convert.ToBase64String(Image);
 			return token.SaveAsync();
 		}).Unwrap().ContinueWith(t => {
 			print("Upload Complete");
@@ -807,7 +800,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 			enumerator.MoveNext();
 			var token = enumerator.Current;
 			print("Found Query Profile Pic " + enumerator.Current.ContainsKey("ProfilePic"));
-			image = token.Get<string>("ProfilePic").ToString();
+			image = token.Get<string>("ProfilePic");
 		});
 	}
 

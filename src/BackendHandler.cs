@@ -385,8 +385,7 @@ public class BackendHandler : Singleton<BackendHandler> {
                 string FetchedFBID = string.Empty;
                 if (result.ContainsKey("UserName"))
 				{
-					var UsName = result.Get<string>("UserName");
-					FetchedName = UsName;
+					FetchedName = result.Get<string>("UserName");
 				}
 				else
 				{
@@ -394,9 +393,8 @@ public class BackendHandler : Singleton<BackendHandler> {
 				}
 				if (result.ContainsKey("GPGid"))
 				{
-					var GPGID = result.Get<string>("GPGid");
-					FetchedGPGId = GPGID;
-                    print("GPGid: " + GPGID);
+					FetchedGPGId = result.Get<string>("GPGid");
+                    print("GPGid: " + FetchedGPGId);
 				}
 				else
 				{
@@ -411,9 +409,8 @@ public class BackendHandler : Singleton<BackendHandler> {
 				print("ProfilePicLink: " + ImageUrl);
 				if (result.ContainsKey("HighScore"))
 				{
-					var MaxScore = result.Get<int>("HighScore");
-					FetchedMaxScore = MaxScore;
-					print("HighScore: " + MaxScore);
+					FetchedMaxScore = result.Get<int>("HighScore");
+					print("HighScore: " + FetchedMaxScore);
 				}
 				else
 				{
@@ -443,9 +440,8 @@ public class BackendHandler : Singleton<BackendHandler> {
 				}
 				if (result.ContainsKey("FBid"))
 				{
-					var FbId = result.Get<string>("FBid");
-					FetchedFBID = FbId;
-					print("FBid: " + FbId);
+					FetchedFBID = result.Get<string>("FBid");
+					print("FBid: " + FetchedFBID);
 				}
 				else
 				{
@@ -475,8 +471,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 				string FetchedFBID = string.Empty;
 				if (enumerator.Current.ContainsKey("UserName"))
 				{
-					var UsName = result.Get<string>("UserName");
-					FetchedName = UsName;
+					FetchedName = result.Get<string>("UserName");
 				}
 				else
 				{
@@ -484,9 +479,8 @@ public class BackendHandler : Singleton<BackendHandler> {
 				}
 				if (enumerator.Current.ContainsKey("GPGid"))
 				{
-					var GPGID = result.Get<string>("GPGid");
-					FetchedGPGId = GPGID;
-					print("GPGid: " + GPGID);
+					FetchedGPGId = result.Get<string>("GPGid");
+					print("GPGid: " + FetchedGPGId);
 				}
 				else
 				{
@@ -495,9 +489,8 @@ public class BackendHandler : Singleton<BackendHandler> {
 					FetchedProfPic = string.Empty;
 				if (enumerator.Current.ContainsKey("ProfilePicLink"))
 				{
-					var ImageUrl = result.Get<string>("ProfilePicLink");
-					FetchedProfPic = ImageUrl;
-					print("ProfilePicLink: " + ImageUrl);
+					FetchedProfPic = result.Get<string>("ProfilePicLink");
+					print("ProfilePicLink: " + FetchedProfPic);
 				}
 				else
 				{
@@ -505,9 +498,8 @@ public class BackendHandler : Singleton<BackendHandler> {
 				}
 				if (enumerator.Current.ContainsKey("HighScore"))
 				{
-					var MaxScore = result.Get<int>("HighScore");
-					FetchedMaxScore = MaxScore;
-					print("HighScore: " + MaxScore);
+					FetchedMaxScore = result.Get<int>("HighScore");
+					print("HighScore: " + FetchedMaxScore);
 				}
 				else
 				{
@@ -537,9 +529,8 @@ public class BackendHandler : Singleton<BackendHandler> {
 				}
 				if (enumerator.Current.ContainsKey("FBid"))
 				{
-					var FbId = result.Get<string>("FBid");
-					FetchedFBID = FbId;
-					print("FBid: " + FbId);
+					FetchedFBID = result.Get<string>("FBid");
+					print("FBid: " + FetchedFBID);
 				}
 				else
 				{
@@ -613,8 +604,7 @@ public class BackendHandler : Singleton<BackendHandler> {
                 string FetchedProfPic = string.Empty;
                 if (enumerator.Current.ContainsKey("UserName"))
                 {
-                    var UsName = result.Get<string>("UserName");
-                    FetchedName = UsName;
+                    FetchedName = result.Get<string>("UserName");
                 }
                 else
                 {
@@ -622,9 +612,8 @@ public class BackendHandler : Singleton<BackendHandler> {
                 }
                 if (enumerator.Current.ContainsKey("GPGid"))
                 {
-                    var GPGID = result.Get<string>("GPGid");
-                    FetchedGPGId = GPGID;
-                    print("GPGid: " + GPGID);
+                    FetchedGPGId = result.Get<string>("GPGid");
+                    print("GPGid: " + FetchedGPGId);
                 }
                 else
                 {
@@ -633,9 +622,8 @@ public class BackendHandler : Singleton<BackendHandler> {
                 FetchedProfPic = string.Empty;
                 if (enumerator.Current.ContainsKey("ProfilePicLink"))
                 {
-                    var ImageUrl = result.Get<string>("ProfilePicLink");
-                    FetchedProfPic = ImageUrl;
-                    print("ProfilePicLink: " + ImageUrl);
+                    FetchedProfPic = result.Get<string>("ProfilePicLink");
+                    print("ProfilePicLink: " + FetchedProfPic);
                 }
                 else
                 {
@@ -643,9 +631,8 @@ public class BackendHandler : Singleton<BackendHandler> {
                 }
                 if (enumerator.Current.ContainsKey("HighScore"))
                 {
-                    var MaxScore = result.Get<int>("HighScore");
-                    FetchedMaxScore = MaxScore;
-                    print("HighScore: " + MaxScore);
+                    FetchedMaxScore = result.Get<int>("HighScore");
+                    print("HighScore: " + FetchedMaxScore);
                 }
                 else
                 {

@@ -278,7 +278,6 @@ public class BackendHandler : Singleton<BackendHandler> {
 	public void GetFriendsList(){
 		FetchingFriendsList = false;
 		FriendsList= new List<FetchedPlayers>();
-		FriendsList.Clear ();
 		RecievedFriends.Clear ();
 		IEnumerable<ParseObject> results = null;
 		
@@ -301,9 +300,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 				print("Check key2 " + enumerator.Current.ContainsKey("Friends"));
                 if (enumerator.Current.ContainsKey("Friends"))
                 {
-					List<object> FriendsIDs = new List<object>();
-					FriendsIDs.Clear ();
-                    FriendsIDs = result.Get<List<object>>("Friends");
+					List<object> FriendsIDs = result.Get<List<object>>("Friends");
                     print(FriendsIDs[0].GetType());
 					var ids = FriendsIDs.Cast<string>();
 
@@ -367,7 +364,6 @@ public class BackendHandler : Singleton<BackendHandler> {
 		FetchedPlayers = false;
 		GetTPlayers = false;
 		List<FetchedPlayers> FetchedPLayerList = new List<FetchedPlayers> ();
-		FetchedPLayerList.Clear ();
 		
 		var enumerator = results.GetEnumerator();
 		enumerator.MoveNext();
@@ -418,14 +414,11 @@ public class BackendHandler : Singleton<BackendHandler> {
 				}
 				if (result.ContainsKey("Scores"))
 				{
-					List<object> ScoreList = new List<object>();
-					ScoreList.Clear ();
-					ScoreList = result.Get<List<object>>("Scores");
+					List<object> ScoreList = result.Get<List<object>>("Scores");
 					print(ScoreList[0].GetType()+"  " + ScoreList.Count);
 					var Plist = ScoreList.Cast<long>();
 
 					int count = 0;
-					FetchedScores.Clear ();
 					foreach (var element in Plist)
 					{
 						print (element.ToString() + "  "  +count);
@@ -507,14 +500,11 @@ public class BackendHandler : Singleton<BackendHandler> {
 				}
 				if (enumerator.Current.ContainsKey("Scores"))
 				{
-					List<object> ScoreList = new List<object>();
-					ScoreList.Clear ();
-					ScoreList = result.Get<List<object>>("Scores");
+					List<object> ScoreList = result.Get<List<object>>("Scores");
 					print(ScoreList[ 0].GetType()+"  " + ScoreList.Count);
 					var Plist = ScoreList.Cast<long>();
 
 					int count = 0;
-					FetchedScores.Clear ();
 					foreach (var element in Plist)
 					{
 						print (element.ToString() + "  "  +count);
@@ -640,14 +630,11 @@ public class BackendHandler : Singleton<BackendHandler> {
                 }
                 if (enumerator.Current.ContainsKey("Scores"))
                 {
-                    List<object> ScoreList = new List<object>();
-                    ScoreList.Clear();
-                    ScoreList = result.Get<List<object>>("Scores");
+                    List<object> ScoreList = result.Get<List<object>>("Scores");
                     print(ScoreList[0].GetType() + "  " + ScoreList.Count);
                     var Plist = ScoreList.Cast<long>();
 
                     int count = 0;
-                    FetchedScores.Clear();
                     foreach (var element in Plist)
                     {
                         print(element.ToString() + "  " + count);

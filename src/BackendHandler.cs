@@ -788,7 +788,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 	public void UploadRandomData(){
 		int[] RandomScores = new int[10];
 		int rand = UnityEngine.Random.Range(1, 5);
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < RandomScores.Length; i++)
 		{
 			if (i > 0)
 			{

@@ -308,7 +308,7 @@ public class BackendHandler : Singleton<BackendHandler> {
 
 					foreach (var id in ids)
                     {
-						print (id.ToString() + "  "  +count);
+						print (id + "  "  +count);
 						FetchFriendsData (id);
                         count++;
                     }
